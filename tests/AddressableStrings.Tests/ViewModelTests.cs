@@ -1,0 +1,248 @@
+using System;
+using System.IO;
+using System.Linq;
+using AddressableStrings.SensorCore;
+using TransportReadWrite;
+using TransportReadWrite.Models;
+using Xunit;
+
+namespace AddressableStrings.Tests
+{
+    public class ViewModelTests : StringTest, IClassFixture<MemsString>
+    {
+        private readonly string _port;
+
+        public ViewModelTests(MemsString device) : base(device)
+        {
+            _port = device.Port;
+        }
+
+        /// <summary>
+        /// Ends a scan after two misses in a row instead of ten, to keep it short.
+        /// </summary>
+        private class ShortScanVM : AddressableStringVM
+        {
+            public ShortScanVM(string portName) : base(portName)
+            {
+                _missingAddresses = 2;
+            }
+        }
+
+        [Fact]
+        public void FindSensorsStopsAfterMissingAddresses()
+        {
+            var vm = new ShortScanVM(_port);
+            try
+            {
+                vm.FindSensors();
+                Wait(() => vm.InitDone);
+                Assert.Equal(new byte[] { 1, 2, 3 }, vm.SensorList);
+                Assert.Equal(new[] { "1", "2", "3", "ALL" }, vm.ViewSensorList);
+                Assert.Equal(3, vm.Sensors);
+                // Three drops, then two misses end the scan before address 15.
+                Assert.Equal(5, vm.SensorCount);
+                Assert.False(vm.Initializing);
+            }
+            finally
+            {
+                vm.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ParseAddressesSelectsKnownDrops()
+        {
+            Vm.SensorList = new[] { (byte)1, (byte)2, (byte)3 }.ToList();
+            Assert.True(Vm.ParseAddresses("3-1"));
+            Assert.Equal(new byte[] { 3, 2, 1 }, Vm.SelectedSensors);
+            Assert.True(Vm.ParseAddresses("1,3,7"));
+            Assert.Equal(new byte[] { 1, 3 }, Vm.SelectedSensors);
+            Assert.Equal(2, Vm.SerialNumbers.Length);
+            Assert.True(Vm.ParseAddresses("ALL"));
+            Assert.Equal(Vm.SensorList, Vm.SelectedSensors);
+            Assert.False(Vm.ParseAddresses(""));
+        }
+
+        [Fact]
+        public void ReadMetaDataReadsModelAndSerialNumber()
+        {
+            Select("2-3");
+            Assert.Equal(Constants.STR_MEMS_TYPE, Vm.ModelNum);
+            Assert.Equal(2026002u, Vm.SerialNumber);
+            Assert.Equal(new[] { 2026002u, 0u }, Vm.SerialNumbers);
+        }
+
+        [Fact]
+        public void GetReadingsReadsEachSelectedDrop()
+        {
+            Select("ALL");
+            var first = Read();
+            Assert.Equal(new[] { 1, 2, 3 }, first.StringReadings.Select(r => r.Channel));
+            foreach (MemsReading reading in first.StringReadings)
+            {
+                Assert.InRange(reading.AAxis, -10f, 10f);
+                Assert.InRange(reading.CAxis, -10f, 10f);
+                Assert.InRange(reading.Degrees, 18.0, 25.0);
+            }
+
+            Assert.Same(first.StringReadings[0], Vm.LastRead);
+            // Each reading triggers a new sample.
+            var second = Read();
+            Assert.NotEqual(((MemsReading)first.StringReadings[0]).AAxis, ((MemsReading)second.StringReadings[0]).AAxis);
+        }
+
+        [Fact]
+        public void RecordPutsTheRowInTheTempFileAndTheTable()
+        {
+            Select("1-2");
+            RecordRow();
+            Assert.Equal(1, Vm.Readings);
+            Assert.Same(Vm.LastRow, Vm.ReadingRows.Single());
+            Assert.Empty(Vm.RowQ);
+            Assert.True(Vm.DataRecorded);
+            Assert.True(Vm.RecordBtnEnabled);
+            Assert.Equal(new[] { Vm.LastRow.GetHeader(), Vm.LastRow.ToString() }, Lines(Vm.TempFile));
+        }
+
+        [Fact]
+        public void SaveDataWritesHeaderAndRows()
+        {
+            var path = Path.GetTempFileName();
+            try
+            {
+                Select("1");
+                RecordRow();
+                RecordRow();
+                Vm.SaveData(path, true);
+                var saved = Lines(path);
+                Assert.Equal(new[] { Vm.ReadingRows[0].GetHeader(), Vm.ReadingRows[0].ToString(), Vm.ReadingRows[1].ToString() }, saved);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void SaveTempDataMovesTheTempFile()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
+            try
+            {
+                Select("3");
+                RecordRow();
+                var recorded = Lines(Vm.TempFile);
+                Vm.SaveTempData(Vm.TempFile, path);
+                Assert.Equal(recorded, Lines(path));
+                Assert.False(File.Exists(Vm.TempFile));
+                Assert.Equal("", Vm.Status);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void ClearDataEmptiesTheTable()
+        {
+            Select("1");
+            RecordRow();
+            Vm.ClearData();
+            Assert.Empty(Vm.ReadingRows);
+            Assert.Equal(0, Vm.Readings);
+            Assert.Null(Vm.LastRow);
+            Assert.False(Vm.DataRecorded);
+            Assert.True(Vm.RecordBtnEnabled);
+        }
+
+        [Fact]
+        public void NextAndPreviousWrapAroundTheSelection()
+        {
+            Vm.SensorList = new[] { (byte)1, (byte)2, (byte)3 }.ToList();
+            Vm.ParseAddresses("1,3");
+            Vm.Next.Execute(null);
+            Assert.Equal("3", Vm.DropDisplayed);
+            Vm.Next.Execute(null);
+            Assert.Equal("1", Vm.DropDisplayed);
+            Vm.Previous.Execute(null);
+            Assert.Equal("3", Vm.DropDisplayed);
+            Assert.Equal(1, Vm.DisplayIdx);
+        }
+
+        [Fact]
+        public void UnitsIndexSwitchesRowsToFahrenheit()
+        {
+            Select("1");
+            RecordRow();
+            var reading = Vm.ReadingRows[0].StringReadings[0];
+            Vm.UnitsIndex = 1;
+            Assert.Contains("(°F)", Vm.ReadingRows[0].GetHeader());
+            Assert.Equal(reading.DegF, reading.Degrees);
+            Vm.UnitsIndex = 0;
+            Assert.Equal(reading.DegC, reading.Degrees);
+        }
+    }
+
+    public class ReadingModelTests : IClassFixture<VibWireString>, IClassFixture<ThermString>
+    {
+        private readonly VibWireString _vibWire;
+        private readonly ThermString _therm;
+
+        public ReadingModelTests(VibWireString vibWire, ThermString therm)
+        {
+            _vibWire = vibWire;
+            _therm = therm;
+        }
+
+        private class Reader : StringTest
+        {
+            public Reader(DeviceString device) : base(device) { }
+
+            public ReadingRow ReadAll()
+            {
+                Select("ALL");
+                return Read();
+            }
+
+            public AddressableStringVM View { get { return Vm; } }
+        }
+
+        [Fact]
+        public void VibratingWireDropsGiveFrequencyAndTemperature()
+        {
+            using (var reader = new Reader(_vibWire))
+            {
+                var row = reader.ReadAll();
+                Assert.Equal(Constants.STR_VW_TYPE, reader.View.ModelNum);
+                Assert.Equal(2, row.StringReadings.Count);
+                foreach (VibWireReading reading in row.StringReadings)
+                {
+                    Assert.InRange(reading.Frequency, 2000f, 3000f);
+                    Assert.InRange(reading.DegC, 18.0, 25.0);
+                }
+            }
+        }
+
+        [Fact]
+        public void ThermistorDropsGiveTemperature()
+        {
+            using (var reader = new Reader(_therm))
+            {
+                var row = reader.ReadAll();
+                Assert.Equal(Constants.STR_THERM_TYPE, reader.View.ModelNum);
+                Assert.All(row.StringReadings, r => Assert.IsType<ThermReading>(r));
+                Assert.All(row.StringReadings, r => Assert.InRange(r.DegC, 18.0, 25.0));
+            }
+        }
+
+        [Fact]
+        public void UnknownModelHasNoReading()
+        {
+            using (var reader = new Reader(_therm))
+            {
+                Assert.Throws<NotSupportedException>(() => reader.View.GetSensorReading(new Address(1, 0)));
+            }
+        }
+    }
+}
