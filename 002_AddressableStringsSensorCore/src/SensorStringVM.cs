@@ -710,13 +710,13 @@ namespace AddressableStrings.SensorCore
             }
             else
             {
-                // Text that matches neither the pattern nor "ALL" leaves the selection empty, yet
-                // the method still returns true.
+                // Text that matches neither the pattern nor "ALL" is not parsed, and returns false.
                 if (addrStr == "ALL") 
                 {
                     // This shares the SensorList instance rather than copying it.
                     selectedSensors = SensorList;
                 }
+                else return false;
             }
             WriteConsole(string.Format("addresses= "));
             // There is one serial-number slot per selected sensor, in selection order. Each starts
@@ -778,8 +778,8 @@ namespace AddressableStrings.SensorCore
         /// <param name="overwrite">Overwrite or not the save file.</param>
         public virtual void SaveData(string path, bool overwrite)
         {
-            // FileMode.Create always truncates an existing file, whatever the overwrite flag says.
-            FileStream f = new FileStream(path, FileMode.Create, FileAccess.Write);
+            // Without overwrite, FileMode.CreateNew fails on an existing file and leaves it as it was.
+            FileStream f = new FileStream(path, overwrite ? FileMode.Create : FileMode.CreateNew, FileAccess.Write);
             StreamWriter sw = null;
             Status = "Saving data...";
             {

@@ -61,6 +61,8 @@ namespace AddressableStrings.Tests
             Assert.True(Vm.ParseAddresses("ALL"));
             Assert.Equal(Vm.SensorList, Vm.SelectedSensors);
             Assert.False(Vm.ParseAddresses(""));
+            Assert.False(Vm.ParseAddresses("abc"));
+            Assert.False(Vm.ParseAddresses("1;2"));
         }
 
         [Fact]
@@ -105,7 +107,7 @@ namespace AddressableStrings.Tests
         }
 
         [Fact]
-        public void SaveDataWritesHeaderAndRows()
+        public void SaveDataWritesHeaderAndRowsAndOverwritesOnlyWhenAsked()
         {
             var path = Path.GetTempFileName();
             try
@@ -116,6 +118,10 @@ namespace AddressableStrings.Tests
                 Vm.SaveData(path, true);
                 var saved = Lines(path);
                 Assert.Equal(new[] { Vm.ReadingRows[0].GetHeader(), Vm.ReadingRows[0].ToString(), Vm.ReadingRows[1].ToString() }, saved);
+
+                RecordRow();
+                Assert.Throws<IOException>(() => Vm.SaveData(path, false));
+                Assert.Equal(saved, Lines(path));
             }
             finally
             {
