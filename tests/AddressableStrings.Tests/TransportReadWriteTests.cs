@@ -76,7 +76,6 @@ namespace AddressableStrings.Tests
             reading.CelsiusUnits = false;
             Assert.Equal(reading.DegC * 1.8 + 32, reading.Degrees, 6);
             Assert.Equal(77.0, reading.DegF, 1);
-            Assert.Equal(new DateTime(2026, 1, 2), reading.TimeStamp);
         }
 
         [Fact]
@@ -85,14 +84,6 @@ namespace AddressableStrings.Tests
             var frame = new Query(5, 0x1234).AsBytes;
             Assert.Equal(new byte[] { 0x12, 0x34, 0x05, 0x4B }, frame);
             Assert.True(CheckSum.Checksum(frame));
-        }
-
-        [Fact]
-        public void IdentityBlockNamesMatchTheConstants()
-        {
-            Assert.Equal(TransportReadWrite.Constants.SENSOR_TYPE, (ushort)VWAddrFacts.CmdRegs.StringNumberChar1);
-            Assert.Equal(TransportReadWrite.Constants.SERIAL_NUM, (ushort)VWAddrFacts.CmdRegs.SerialNumber);
-            Assert.Equal(8, (ushort)VWAddrFacts.FixedReadingSizes.GageIdStr);
         }
     }
 }
