@@ -9,8 +9,8 @@ using TransportReadWrite.Models;
 namespace TransportReadWrite
 {
     /// <summary>
-    /// Holds one channel's reading; SensorReading is null unless the channel-number constructor was
-    /// used.
+    /// Holds one channel's reading, filled from the reply's one register; SensorReading is null
+    /// unless the channel-number constructor was used.
     /// </summary>
     public class CommonDataResponse : ModbusRtuMessageResponseBase
     {
@@ -22,6 +22,7 @@ namespace TransportReadWrite
         public CommonDataResponse(int chNum)
         {
             _temperature = new Reading(chNum, new SensorParameters());
+            FieldList.AddRange(_temperature.ReadingDataList);
         }
 
         public CommonDataResponse(bool nop)

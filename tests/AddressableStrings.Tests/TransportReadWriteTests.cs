@@ -79,6 +79,16 @@ namespace AddressableStrings.Tests
         }
 
         [Fact]
+        public void ChannelReplyFillsItsReading()
+        {
+            var resp = new CommonDataResponse(3);
+            resp.UnPack(ModbusReplyTests.Frame(0x03, 0x03, 0x02, 0x80, 0x00));
+            Assert.True(resp.IsValid());
+            Assert.Equal(32768, resp.SensorReading.Value);
+            Assert.Equal(9999.7, resp.SensorReading.Ohms, 1);
+        }
+
+        [Fact]
         public void QueryFrameEndsInItsChecksum()
         {
             var frame = new Query(5, 0x1234).AsBytes;

@@ -59,10 +59,14 @@ namespace TransportReadWrite.Models
             _a2D = new AnalogDigital(parameters);
             _sH = parameters.SteinhartCoefficents;
         }
+        /// <summary>
+        /// Lists the one register of _dataField in _data; subclasses set their own _data after it.
+        /// </summary>
         public Reading(int channel, SensorParameters parameters)
             : this(parameters)
         {
             _channelNum = channel;
+            _data = new List<IDataField> { _dataField };
         }
 
         /// <summary>
