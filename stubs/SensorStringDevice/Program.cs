@@ -157,9 +157,16 @@ namespace SensorStringDevice
             Put(map, Constants.SENSOR_TYPE, Encoding.ASCII.GetBytes(_model.PadRight(16, '\0')));
             Put(map, Constants.SERIAL_NUM, new LongDataField(Int32ByteOrder.LowHighWord) { Value = drop.SerialNumber }.AsBytes());
 
-            var first = _model == Constants.STR_THERM_TYPE ? Constants.THERM_RESISTANCE : Constants.MEMS_A_AXIS;
+            var therm = _model == Constants.STR_THERM_TYPE;
+            var first = therm ? Constants.THERM_RESISTANCE : Constants.MEMS_A_AXIS;
             var sample = Sample(drop);
-            for (var i = 0; i < sample.Length; i++)
+            if (therm)
+            {
+                map[Constants.THERM_ADC] = Counts(sample[0]);
+                map[Constants.THERM_IC_TEMP] = Counts(sample[1]);
+            }
+
+            for (var i = 0; i < (therm ? 1 : sample.Length); i++)
             {
                 var bytes = new byte[4];
                 var offset = 0u;
@@ -168,6 +175,18 @@ namespace SensorStringDevice
             }
 
             return map;
+        }
+
+        /// <summary>
+        /// The A/D count of a resistance under the default SensorParameters, the inverse of
+        /// AnalogDigital.ToResistance: the divider's voltage, resistor / (ohms + resistor) of the
+        /// reference.
+        /// </summary>
+        private static ushort Counts(float ohms)
+        {
+            var parameters = new AddressableStrings.Utils.SensorParameters();
+            var volts = parameters.Reference * parameters.Resistor / (ohms + parameters.Resistor);
+            return (ushort)new AddressableStrings.Utils.AnalogDigital(parameters).ToDigits(volts);
         }
 
         private static void Put(Dictionary<int, ushort> map, int register, byte[] bytes)
@@ -184,7 +203,7 @@ namespace SensorStringDevice
         /// <summary>
         /// The drop's last sample, from its address and sample counter: MEMS A, B, C axes (degrees)
         /// and temperature (deg C); vibrating wire frequency (Hz) and thermistor ohms; thermistor
-        /// ohms.
+        /// ohms and internal ohms.
         /// </summary>
         private static float[] Sample(Drop drop)
         {
@@ -196,7 +215,7 @@ namespace SensorStringDevice
                 case Constants.STR_VW_TYPE:
                     return new[] { 2500 + 500 * wave(1), 3450 + 450 * wave(2) };
                 default:
-                    return new[] { 11500 + 1500 * wave(1) };
+                    return new[] { 11500 + 1500 * wave(1), 11000 + 1000 * wave(2) };
             }
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using AddressableStrings.SensorCore;
 using TransportReadWrite;
 using TransportReadWrite.Models;
@@ -104,6 +105,27 @@ namespace AddressableStrings.Tests
             Assert.True(Vm.DataRecorded);
             Assert.True(Vm.RecordBtnEnabled);
             Assert.Equal(new[] { Vm.LastRow.GetHeader(), Vm.LastRow.ToString() }, Lines(Vm.TempFile));
+        }
+
+        [Fact]
+        public void ContinuousRecordingStoresEachNewRowUntilStopped()
+        {
+            Select("1-2");
+            Vm.RecIndex = SensorStringVM.CONTINUOUS;
+            Vm.StartStoreTimer(50);
+            for (var rows = 1; rows <= 3; rows++)
+            {
+                Read();
+                Wait(() => Vm.Readings == rows);
+            }
+
+            Vm.StopStoreTimer();
+            Assert.False(Vm.Recording);
+            Read();
+            Thread.Sleep(200);
+            Assert.Equal(3, Vm.Readings);
+            Assert.Equal(new[] { 1, 2, 3 }, Vm.ReadingRows.Select(r => r.Row));
+            Assert.Equal(new[] { Vm.ReadingRows[0].GetHeader() }.Concat(Vm.ReadingRows.Select(r => r.ToString())), Lines(Vm.TempFile));
         }
 
         [Fact]
@@ -239,6 +261,37 @@ namespace AddressableStrings.Tests
                 Assert.Equal(Constants.STR_THERM_TYPE, reader.View.ModelNum);
                 Assert.All(row.StringReadings, r => Assert.IsType<ThermReading>(r));
                 Assert.All(row.StringReadings, r => Assert.InRange(r.DegC, 18.0, 25.0));
+            }
+        }
+
+        /// <summary>
+        /// Gives the test the view model's thermistor helper, as a derived view model would use it.
+        /// </summary>
+        private class ThermistorVM : AddressableStringVM
+        {
+            public ThermistorVM(string portName) : base(portName) { }
+
+            public Reading Thermistor(byte drop)
+            {
+                return ReadThermistor(new Address(drop, 0));
+            }
+        }
+
+        [Fact]
+        public void ThermistorCountsAgreeWithTheReading()
+        {
+            var vm = new ThermistorVM(_therm.Port);
+            try
+            {
+                vm.ReadMetaData(2);
+                var reading = vm.GetSensorReading(new Address(2, 0));
+                var counts = vm.Thermistor(2);
+                Assert.Equal(2, counts.Channel);
+                Assert.InRange(counts.DegC - reading.DegC, -0.01, 0.01);
+            }
+            finally
+            {
+                vm.Disconnect();
             }
         }
 
