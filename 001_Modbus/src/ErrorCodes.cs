@@ -16,7 +16,8 @@ namespace Modbus
             {0x04, "SERVER_FAILURE"},
             {0x05, "ACKNOWLEDGE"},
             {0x06, "BUSY"},
-            {0x07, "PARITY_ERROR"},
+            {0x07, "NEGATIVE_ACKNOWLEDGE"},
+            {0x08, "PARITY_ERROR"},
             {0xa, "GATEWAY_UNAVAIL"},
             {0XB, "TARGET_NO_RESPONSE"}
         };

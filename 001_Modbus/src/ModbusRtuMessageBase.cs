@@ -82,13 +82,14 @@ namespace Modbus
         }
 
         /// <summary>
-        /// Clears the last error, then fills the fields from a reply. An exception reply swaps in
-        /// its own fields, and a short normal reply stops before any field is touched.
+        /// Clears the last error and the kept reply, then fills the fields from a reply. An exception
+        /// reply swaps in its own fields, and a short reply stops before any field is touched.
         /// </summary>
         public void UnPack(byte[] array)
         {
             this._errorCodeReceived = false;
             this.LastError = string.Empty;
+            this._rawData = null;
 
             if (array == null) { this.LastError = "no response";  return; }
             if (array.Length < 2) { this.LastError = "response short"; return; }
@@ -96,13 +97,15 @@ namespace Modbus
             //check for error code and move to last 3 bytes if there, if not found check length
             if ((array[1] & 0x80) > 0)
             {
+                if (array.Length < 5) { this.LastError = "response short"; return; }
                 var errorFunction =  new ByteDataField(array[2]);
                 var errorCode = new ByteDataField(array[3]);
                 var errorCrc = new ByteDataField(array[4]);
 
-                // Indexes the lookup with the byte at position 2; a code with no entry throws
-                // KeyNotFoundException.
-                this.LastError = ErrorCodes.ErrorLookup[errorFunction.Value];
+                // Looks up the exception code at position 2; a code with no entry is shown by number.
+                string errorName;
+                this.LastError = ErrorCodes.ErrorLookup.TryGetValue(errorFunction.Value, out errorName)
+                    ? errorName : string.Format("UNKNOWN_ERROR 0x{0:X2}", errorFunction.Value);
 
                 FieldList.RemoveRange(2,FieldList.Count - 2);//we have slave address and Command+errorcode + The crc in our list so remove everything after Command+errorcode already read
                 //add fields in order with error code overwriting the command in the command byte
@@ -125,8 +128,8 @@ namespace Modbus
 
             /* load all fields in message with received payload */
             var responsePosition = 0u;
-            // If unpacking fails partway, the two CRC fields are taken off again so a later UnPack
-            // does not add them twice.
+            // Whether or not unpacking fails partway, the two CRC fields are taken off again, so a
+            // later UnPack or AsBytes does not count them twice.
             try
             {
                 foreach (var dataField in FieldList)
@@ -135,6 +138,10 @@ namespace Modbus
                 }
             }
             catch (Exception)
+            {
+                // A reply too short for its fields leaves the fields after it as they were.
+            }
+            finally
             {
                 //remove last 2
                 FieldList.RemoveAt(FieldList.Count - 1);

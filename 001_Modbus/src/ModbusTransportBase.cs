@@ -51,8 +51,7 @@ namespace Modbus
         }
 
         /// <summary>
-        /// True only when a non-empty reply passes its checksum; an exception reply with a good CRC
-        /// also gives true.
+        /// True only when a non-empty reply passes its checksum and is not an exception reply.
         /// </summary>
         public bool WriteSingleRegister(byte networkAddress, ushort parameterAddress, ushort registerValue)
         {
@@ -61,7 +60,7 @@ namespace Modbus
 
             if (response.Length != 0)
             {
-                if (ModbusCRC.VerifyChecksum(response)) return true;
+                if (ModbusCRC.VerifyChecksum(response)) return (response[1] & 0x80) == 0;
             }
 
             return false;
@@ -74,7 +73,7 @@ namespace Modbus
 
             if (response.Length != 0)
             {
-                if (ModbusCRC.VerifyChecksum(response)) return true;
+                if (ModbusCRC.VerifyChecksum(response)) return (response[1] & 0x80) == 0;
             }
 
             return false;

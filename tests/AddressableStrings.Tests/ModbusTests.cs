@@ -70,6 +70,13 @@ namespace AddressableStrings.Tests
             resp.UnPack(Frame(0x01, 0x03, 0x02, 0xFF, 0xFF));
             Assert.True(resp.IsValid());
             Assert.Equal(-1, resp.Value);
+
+            // The same reply object takes a second reply, and then a short one.
+            resp.UnPack(Frame(0x01, 0x03, 0x02, 0x00, 0x05));
+            Assert.True(resp.IsValid());
+            Assert.Equal(5, resp.Value);
+            resp.UnPack(new byte[] { 0x01, 0x03, 0x02 });
+            Assert.False(resp.IsValid());
         }
 
         [Fact]
@@ -132,6 +139,10 @@ namespace AddressableStrings.Tests
             exception.UnPack(Frame(0x01, 0x83, 0x02));
             Assert.False(exception.IsValid());
             Assert.Equal("ILLEGAL_ADDRESS", exception.LastError);
+            exception.UnPack(Frame(0x01, 0x83, 0x08));
+            Assert.Equal("PARITY_ERROR", exception.LastError);
+            exception.UnPack(Frame(0x01, 0x83, 0x0C));
+            Assert.Equal("UNKNOWN_ERROR 0x0C", exception.LastError);
         }
     }
 

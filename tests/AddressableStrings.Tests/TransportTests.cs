@@ -2,6 +2,7 @@ using System;
 using AddressableStrings.SensorCore;
 using Modbus;
 using ProtocolHelper.Exceptions;
+using ProtocolHelper.Serial;
 using TransportReadWrite;
 using Xunit;
 
@@ -36,6 +37,7 @@ namespace AddressableStrings.Tests
         {
             Assert.True(Vm.Transport.WriteSingleRegister(1, Constants.TRIGGER, 1));
             Assert.False(Vm.Transport.WriteSingleRegister(9, Constants.TRIGGER, 1));
+            Assert.False(Vm.Transport.WriteSingleRegister(2, Constants.PACKET, 1));
 
             var transport = (Transport)Vm.Transport;
             transport.WriteSingleRegister(2, Constants.TRIGGER, 1, 1, 300);
@@ -48,6 +50,27 @@ namespace AddressableStrings.Tests
         {
             Assert.True(Vm.Transport.WriteBlock(3, Constants.PSWD_ADDR, Constants.MEMS_PASSWORD));
             Assert.False(Vm.Transport.WriteBlock(9, Constants.PSWD_ADDR, new byte[] { 1, 2, 3 }));
+            Assert.False(new Transport(new RejectingPort()).WriteBlock(3, Constants.PSWD_ADDR, Constants.MEMS_PASSWORD));
+        }
+
+        /// <summary>
+        /// A port whose device answers every request with an illegal-address exception reply.
+        /// </summary>
+        private class RejectingPort : IPortManager
+        {
+            public string PortName { get { return "rejecting"; } }
+
+            public byte[] SendAndReceive(byte[] query, ReadCriteria done, int tries, int timeOutmS)
+            {
+                return SendAndReceive(query, done);
+            }
+
+            public byte[] SendAndReceive(byte[] query, ReadCriteria done)
+            {
+                return ModbusReplyTests.Frame(query[0], (byte)(query[1] | 0x80), 0x02);
+            }
+
+            public void Dispose() { }
         }
 
         [Fact]
