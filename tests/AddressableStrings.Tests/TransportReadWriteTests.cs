@@ -76,6 +76,10 @@ namespace AddressableStrings.Tests
             reading.CelsiusUnits = false;
             Assert.Equal(reading.DegC * 1.8 + 32, reading.Degrees, 6);
             Assert.Equal(77.0, reading.DegF, 1);
+
+            var copy = new ThermReading(2, reading);
+            Assert.Equal(reading.Ohms, copy.Ohms, 1);
+            Assert.Equal(2, copy.RegisterCount);
         }
 
         [Fact]

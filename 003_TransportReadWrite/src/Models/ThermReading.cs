@@ -17,23 +17,23 @@ namespace TransportReadWrite.Models
             _instance = this;
             _data = new System.Collections.Generic.List<IDataField> { _resistance };
         }
-        /// <summary>
-        /// _data stays null here, so RegisterCount and ReadingDataList fail on this instance.
-        /// </summary>
         public ThermReading(SensorParameters parameters)
             : base(parameters)
         {
             _instance = this;
+            _data = new System.Collections.Generic.List<IDataField> { _resistance };
         }
 
         /// <summary>
-        /// Copies the raw value and timestamp of another reading but uses default sensor parameters
-        /// for conversion.
+        /// Copies the raw value and timestamp of another reading and turns the value into ohms with
+        /// default sensor parameters.
         /// </summary>
         public ThermReading(int chan, Reading read)
             : base(chan, new SensorParameters(), read.Value, read.TimeStamp)
         {
             _instance = this;
+            _data = new System.Collections.Generic.List<IDataField> { _resistance };
+            _resistance.Value = (float)_a2D.ToResistance(_dataField.Value);
         }
 
         public override double Ohms

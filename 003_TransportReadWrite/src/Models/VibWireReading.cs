@@ -70,11 +70,11 @@ namespace TransportReadWrite.Models
         #endregion
 
         /// <summary>
-        /// Shows the raw 16-bit field, which this type never fills.
+        /// Shows the frequency or digits, as VwOut does.
         /// </summary>
         public override string ToString()
         {
-            return _dataField.Value.ToString();
+            return VwOut;
         }
 
     }
