@@ -26,7 +26,7 @@ namespace AddressableStrings.SensorCore
         private int _d2rOfDP = 2;
         private byte[] _addrStr = null;
         readonly private float _targetAngle = 0.0f;
-        private ObservableCollection<Reading> _readingsList = null;
+        private ObservableCollection<Reading> _readingsList = new ObservableCollection<Reading>();
         protected string _delim;
         protected string _frmt;
         protected DateTime _timeStamp;

@@ -668,6 +668,8 @@ namespace AddressableStrings.SensorCore
             if (string.IsNullOrEmpty(addrStr)) return false;
             if (System.Text.RegularExpressions.Regex.IsMatch(addrStr, pattern))
             {
+                // Text holding a number above 255, which is no address, is not parsed.
+                if (addrStr.Split(',', '-').Any(number => !byte.TryParse(number, out _))) return false;
                 // Each term is kept only if it is in SensorList, so unknown addresses are dropped
                 // without notice.
                 string[] slctAddresses = addrStr.Split(',');
@@ -676,8 +678,6 @@ namespace AddressableStrings.SensorCore
                     if (addrs.Contains("-"))
                     {
                         string[] range = addrs.Split('-');
-                        // byte.Parse throws OverflowException for any value above 255, even though
-                        // the pattern matched.
                         byte num1 = byte.Parse(range[0]);
                         byte num2 = byte.Parse(range[1]);
                         // A range can run either way. "3-5" gives 3,4,5 and "5-3" gives 5,4,3, and
@@ -768,6 +768,9 @@ namespace AddressableStrings.SensorCore
             }
             catch (Exception ex)
             {
+                // As for an invalid one, a serial number that could not be read is 0, not the
+                // last drop's.
+                SerialNumber = 0;
                 WriteToLog(string.Format("Exception reading VW MetaData at address {0} ({1}): {2}", address, whichStep, ex.Message));
             }
         }
@@ -782,6 +785,7 @@ namespace AddressableStrings.SensorCore
             FileStream f = new FileStream(path, overwrite ? FileMode.Create : FileMode.CreateNew, FileAccess.Write);
             StreamWriter sw = null;
             Status = "Saving data...";
+            try
             {
                 sw = new StreamWriter(f, Encoding.UTF8);
                 // The header comes from the first row, so this throws when ReadingRows is empty.
@@ -791,6 +795,11 @@ namespace AddressableStrings.SensorCore
                     sw.WriteLine(string.Format("{0}", row.ToString()));
                 }
                 sw.Flush(); sw.Close();
+            }
+            finally
+            {
+                // The file is closed even when writing fails, so that it is not left locked.
+                f.Close();
             }
             Status = "";
         }
@@ -1195,9 +1204,12 @@ namespace AddressableStrings.SensorCore
         private void StoreTimerElapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             // This stops a new tick from overlapping one still running, since AutoReset keeps the
-            // timer firing.
-            if (_inStoreTimerElapsed) return;
-            _inStoreTimerElapsed = true;
+            // timer firing; the lock keeps two ticks from both passing the check.
+            lock (_storeTimerLock)
+            {
+                if (_inStoreTimerElapsed) return;
+                _inStoreTimerElapsed = true;
+            }
             string whichStep = "adding last row";
             try
             {
@@ -1263,6 +1275,7 @@ namespace AddressableStrings.SensorCore
         private bool _deltaQ = false;
         private bool _recording = false;
         private bool _inStoreTimerElapsed = false;
+        private readonly object _storeTimerLock = new object();
         private double _lastInterval = 0.0;
         private string _portName;
         private string _sampleInterval = "";

@@ -64,6 +64,7 @@ namespace AddressableStrings.Tests
             Assert.False(Vm.ParseAddresses(""));
             Assert.False(Vm.ParseAddresses("abc"));
             Assert.False(Vm.ParseAddresses("1;2"));
+            Assert.False(Vm.ParseAddresses("1-300"));
         }
 
         [Fact]
