@@ -33,7 +33,7 @@ namespace TransportReadWrite.Models
         {
             _instance = this;
             _data = new System.Collections.Generic.List<IDataField> { _resistance };
-            _resistance.Value = (float)_a2D.ToResistance(_dataField.Value);
+            _resistance.Value = (float)base.Ohms;
         }
 
         public override double Ohms
