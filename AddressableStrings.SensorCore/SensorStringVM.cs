@@ -940,7 +940,7 @@ namespace AddressableStrings.SensorCore
         /// <returns>The device address.</returns>
         protected virtual ushort GetAddress(ushort address)
         {
-            CommonDataQuery query = new CommonDataQuery((byte)address, 512, 1);
+            CommonDataQuery query = new CommonDataQuery((byte)address, Constants.DROP_ADDR, 1);
             CommonDataResponse resp = new CommonDataResponse(true);
             _transport.SendAndReceive(query, resp, 2, 500);
             byte[] bytes = resp.AsBytes();
@@ -993,7 +993,7 @@ namespace AddressableStrings.SensorCore
         /// <returns>The counts and converted temperature values.</returns>
         protected Reading ReadInternalTemp(Address address)
         {
-            CommonDataQuery query = new CommonDataQuery(address.Sensor, 257);
+            CommonDataQuery query = new CommonDataQuery(address.Sensor, Constants.THERM_IC_TEMP);
             CommonDataResponse resp = new CommonDataResponse((int)address.Sensor);
             _transport.SendAndReceive(query, resp, 0, 0);
             return resp.SensorReading;
@@ -1039,17 +1039,17 @@ namespace AddressableStrings.SensorCore
         {
             // Only the known prefix is kept, dropping whatever follows it in the register text.
             // Unknown models give "".
-            if (input.StartsWith("6150E"))
+            if (input.StartsWith(Constants.STR_MEMS_TYPE))
             {
-                return input.Substring(0, "6150E".Length);
+                return input.Substring(0, Constants.STR_MEMS_TYPE.Length);
             }
-            else if (input.StartsWith("8020-30"))
+            else if (input.StartsWith(Constants.STR_VW_TYPE))
             {
-                return input.Substring(0, "8020-30".Length);
+                return input.Substring(0, Constants.STR_VW_TYPE.Length);
             }
-            else if (input.StartsWith("3810A"))
+            else if (input.StartsWith(Constants.STR_THERM_TYPE))
             {
-                return input.Substring(0, "3810A".Length);
+                return input.Substring(0, Constants.STR_THERM_TYPE.Length);
             }
             else return "";
         }
@@ -1060,7 +1060,7 @@ namespace AddressableStrings.SensorCore
         /// <returns>The counts and converted values.</returns>
         protected Reading ReadThermistor(Address address)
         {
-            CommonDataQuery query = new CommonDataQuery(address.Sensor, 256);
+            CommonDataQuery query = new CommonDataQuery(address.Sensor, Constants.THERM_ADC);
             CommonDataResponse resp = new CommonDataResponse((int)address.Sensor);
             _transport.SendAndReceive(query, resp, 0, 0);
             return resp.SensorReading;
@@ -1126,7 +1126,7 @@ namespace AddressableStrings.SensorCore
         /// </summary>
         /// <param name="address">The device address.</param>
         /// <param name="value">The trigger value.</param>
-        protected virtual void TriggerReading(ushort address, ushort value, ushort sleepTime = 500, ushort trigAddr = 280)
+        protected virtual void TriggerReading(ushort address, ushort value, ushort sleepTime = 500, ushort trigAddr = Constants.TRIGGER)
         {
             ModbusRtuWriteSingleQuery query = new ModbusRtuWriteSingleQuery((byte)address, trigAddr, (short)value);
             string cmd = ProtocolHelper.DebugHelper.ByteArrayToHexString("Command: ", query.AsBytes());
