@@ -131,7 +131,7 @@ namespace AddressableStrings.SensorCore
 
             // Date/Time stamp added to the front; the Reading properties
             // on the tail.
-            StringBuilder header = new StringBuilder(string.Format("{0}", TimeStamp));
+            StringBuilder header = new StringBuilder(TimeStamp);
 
             Type ty = _readingsList[0].GetType();
             switch (ty.Name)

@@ -718,7 +718,7 @@ namespace AddressableStrings.SensorCore
                 }
                 else return false;
             }
-            WriteConsole(string.Format("addresses= "));
+            WriteConsole("addresses= ");
             // There is one serial-number slot per selected sensor, in selection order. Each starts
             // at 0 until ReadMetaData fills it.
             _serialNums = new uint[selectedSensors.Count];
@@ -792,7 +792,7 @@ namespace AddressableStrings.SensorCore
                 sw.WriteLine(ReadingRows[0].GetHeader());
                 foreach (ReadingRow row in ReadingRows)
                 {
-                    sw.WriteLine(string.Format("{0}", row.ToString()));
+                    sw.WriteLine(row.ToString());
                 }
                 sw.Flush(); sw.Close();
             }
@@ -836,7 +836,7 @@ namespace AddressableStrings.SensorCore
                 string hdr = row.GetHeader();
                 sw.WriteLine(hdr);
             }
-            sw.WriteLine(string.Format("{0}", row.ToString()));
+            sw.WriteLine(row.ToString());
             sw.Flush(); sw.Close();
         }
         /// <summary>
@@ -871,9 +871,8 @@ namespace AddressableStrings.SensorCore
         public void StopStoreTimer()
         {
             if (_storeTimer == null) return;
-            long startStopTime = 0;
             long currTime = DateTime.Now.Ticks;
-            startStopTime = currTime;
+            long startStopTime = currTime;
             // This busy-waits up to 5 seconds (50,000,000 ticks at 100 ns each) for a running tick
             // to finish before stopping.
             for (; (_inStoreTimerElapsed && (currTime - startStopTime) < 50000000);
@@ -994,7 +993,7 @@ namespace AddressableStrings.SensorCore
         protected Reading ReadInternalTemp(Address address)
         {
             CommonDataQuery query = new CommonDataQuery(address.Sensor, Constants.THERM_IC_TEMP);
-            CommonDataResponse resp = new CommonDataResponse((int)address.Sensor);
+            CommonDataResponse resp = new CommonDataResponse(address.Sensor);
             _transport.SendAndReceive(query, resp, 0, 0);
             return resp.SensorReading;
         }
@@ -1061,7 +1060,7 @@ namespace AddressableStrings.SensorCore
         protected Reading ReadThermistor(Address address)
         {
             CommonDataQuery query = new CommonDataQuery(address.Sensor, Constants.THERM_ADC);
-            CommonDataResponse resp = new CommonDataResponse((int)address.Sensor);
+            CommonDataResponse resp = new CommonDataResponse(address.Sensor);
             _transport.SendAndReceive(query, resp, 0, 0);
             return resp.SensorReading;
         }
@@ -1130,7 +1129,7 @@ namespace AddressableStrings.SensorCore
         {
             ModbusRtuWriteSingleQuery query = new ModbusRtuWriteSingleQuery((byte)address, trigAddr, (short)value);
             string cmd = ProtocolHelper.DebugHelper.ByteArrayToHexString("Command: ", query.AsBytes());
-            CommonDataResponse resp = new CommonDataResponse((int)address);
+            CommonDataResponse resp = new CommonDataResponse(address);
             try
             {
                 _transport.SendAndReceive(query, resp, 3, 300);
@@ -1253,8 +1252,7 @@ namespace AddressableStrings.SensorCore
             }
             catch (Exception ex)
             {
-                bool exists = false;
-                exists = File.Exists(_tempFile);
+                bool exists = File.Exists(_tempFile);
                 Debug.WriteLine(string.Format("Error while {0} in \"StoreTimerElapsed\": {1}, _tempFile={2}, Exists? {3}", whichStep, ex.Message, _tempFile, (exists) ? "Yes" : "No"));
                 WriteToLog(string.Format("Error while {0} in \"StoreTimerElapsed\": {1}, _tempFile={2}, Exists? {3}", whichStep, ex.Message, _tempFile, (exists) ? "Yes" : "No"));
             }

@@ -69,7 +69,7 @@ namespace AddressableStrings.Utils {
         public double ToAnalog(uint count) {
             // The count is scaled against full scale. With a 3.3 reference and 16 bits, a count of
             // 32767 gives about 1.65.
-            return ((double)(_ref * count) / _steps);
+            return ((_ref * count) / _steps);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace AddressableStrings.Utils {
         public uint ToDigits(double sample) {
             // The uint cast truncates toward zero, so 1.65 of 3.3 at 16 bits gives 32767, not
             // 32768.
-            return ((uint)((double)(sample / _ref) * _steps));
+            return ((uint)((sample / _ref) * _steps));
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace AddressableStrings.Utils {
         public double ToResistance(uint count) {
             // Count 0 divides to infinity. Full scale gives 0. With a 10000 resistor, 16 bits and
             // a count of 32767, the ratio is about 2.00003, giving roughly 10000.3.
-            return _resistor * (((double)_steps / (double)(count)) - 1);
+            return _resistor * (((double)_steps / count) - 1);
         }
     }
 }

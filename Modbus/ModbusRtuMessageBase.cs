@@ -165,7 +165,7 @@ namespace Modbus
 
             if (ModbusCRC.GetCRC(this._rawData) == 0)
             {
-                return this._errorCodeReceived ? false : true;
+                return !this._errorCodeReceived;
             }
 
             this.LastError = "bad crc";

@@ -1,6 +1,5 @@
 using System;
 
-using ProtocolHelper;
 using ProtocolHelper.Exceptions;
 using ProtocolHelper.Serial;
 
@@ -37,7 +36,6 @@ namespace Modbus
             if(query == null || response == null) throw new ArgumentException("value cannot be null");
 
             this._expectedResponseLength = query.GetResponseLength();
-            var queryText = DebugHelper.ByteArrayToHexString("Query: ", query.AsBytes());
             var receivedData = this.PortManager.SendAndReceive(query.AsBytes(), this.FinishedReadCriteria, tries, timeOutmS);
 
             //populate message,order is important
