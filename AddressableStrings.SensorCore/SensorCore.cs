@@ -14,7 +14,7 @@ namespace AddressableStrings.SensorCore
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public byte[] Addresses { get { return _addrStr; } }
+        public byte[] Addresses { get { return _addresses; } }
         public int Cycle { get { return _cycle; } }
         public int Row { get { return _row; } }
         public ObservableCollection<Reading> StringReadings { get { return _readingsList; } }
@@ -24,7 +24,7 @@ namespace AddressableStrings.SensorCore
         private int _cycle = 0;
         private int _row = 0;
         private int _d2rOfDP = 2;
-        private byte[] _addrStr = null;
+        private byte[] _addresses = null;
         readonly private float _targetAngle = 0.0f;
         private ObservableCollection<Reading> _readingsList = new ObservableCollection<Reading>();
         protected string _delim;
@@ -57,7 +57,7 @@ namespace AddressableStrings.SensorCore
         public ReadingRow(byte[] addresses, int row, int d2rOfDP) : this()
         {
             _timeStamp = DateTime.Now;
-            _addrStr = addresses;
+            _addresses = addresses;
             _row = row;
             _d2rOfDP = d2rOfDP;
             _readingsList = new ObservableCollection<Reading>();
@@ -131,7 +131,7 @@ namespace AddressableStrings.SensorCore
 
             // Date/Time stamp added to the front; the Reading properties
             // on the tail.
-            StringBuilder header = new StringBuilder(TimeStamp);
+            StringBuilder line = new StringBuilder(TimeStamp);
 
             Type ty = _readingsList[0].GetType();
             switch (ty.Name)
@@ -178,20 +178,20 @@ namespace AddressableStrings.SensorCore
                         // applied to every reading, so all readings in a row are assumed to share
                         // that type; a name the type lacks leaves pi null and throws on GetValue.
                         var pi = _readingsList[0].GetType().GetRuntimeProperties().FirstOrDefault(p => string.Equals(p.Name, property, StringComparison.OrdinalIgnoreCase));
-                        header.Append(_delim);
+                        line.Append(_delim);
                         object t = pi.GetValue(rd, null);
                         // Only float and double values consume a dig entry, so dig must list one
                         // digit count per floating property, in property order; other types
                         // (ErrorNum, PacketCount) are written with plain ToString.
                         if (typeof(float) == t.GetType())
-                            header.Append(((float)t).ToString(string.Format("F{0}", dig[n++])));
+                            line.Append(((float)t).ToString(string.Format("F{0}", dig[n++])));
                         else if (typeof(double) == t.GetType())
-                            header.Append(((double)t).ToString(string.Format("F{0}", dig[n++])));
-                        else header.Append(t.ToString());
+                            line.Append(((double)t).ToString(string.Format("F{0}", dig[n++])));
+                        else line.Append(t.ToString());
                     }
                 }
             }
-            return header.ToString();
+            return line.ToString();
         }
         private void OnPropertyChanged(string propertyName)
         {

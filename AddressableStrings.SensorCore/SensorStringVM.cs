@@ -1162,16 +1162,16 @@ namespace AddressableStrings.SensorCore
             Mtx.ReleaseMutex();
             return state;
         }
-        private void UpdateRowsTemp(bool tempUnits)
+        private void UpdateRowsTemp(bool celsiusUnits)
         {
             // The loop reads each row's readings directly, so a row with null StringReadings
             // throws here.
             if (ReadingRows == null) return;
             foreach (ReadingRow row in ReadingRows)
             {
-                foreach (Reading readings in row.StringReadings)
+                foreach (Reading reading in row.StringReadings)
                 {
-                    readings.CelsiusUnits = tempUnits;
+                    reading.CelsiusUnits = celsiusUnits;
                 }
             }
         }

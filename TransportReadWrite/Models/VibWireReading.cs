@@ -12,7 +12,7 @@ namespace TransportReadWrite.Models
         bool _freqUnits = true;
 
         readonly FloatOrderField _frequency = new FloatOrderField(Int32ByteOrder.MidiEndian);
-        readonly FloatOrderField _temp = new FloatOrderField(Int32ByteOrder.MidiEndian);
+        readonly FloatOrderField _resistance = new FloatOrderField(Int32ByteOrder.MidiEndian);
 
         /// <summary>
         /// Range 0 to 3000 is handed to the A/D converter used by the base class.
@@ -22,7 +22,7 @@ namespace TransportReadWrite.Models
               new SensorParameters(Constants.COEF_A, Constants.COEF_B, Constants.COEF_C, 0, 3000))
         {
             _instance = this;
-            _data = new System.Collections.Generic.List<IDataField> { _frequency, _temp };
+            _data = new System.Collections.Generic.List<IDataField> { _frequency, _resistance };
         }
 
         #region Properties
@@ -61,7 +61,7 @@ namespace TransportReadWrite.Models
         {
             get
             {
-                return _temp.Value;
+                return _resistance.Value;
             }
         }
 
